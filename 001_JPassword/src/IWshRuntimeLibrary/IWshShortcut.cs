@@ -1,0 +1,97 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace IWshRuntimeLibrary
+{
+    
+	/// <summary>
+	/// COM interop view of a shell shortcut object; the Guid and DispIds must match the COM
+	/// interface, or calls bind to the wrong members.
+	/// </summary>
+	[ComImport]
+	[DefaultMember("FullName")]
+	[Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+	[TypeIdentifier]
+	public interface IWshShortcut
+	{
+		/// <summary>
+		/// DispId 0 is the default member, matching DefaultMember above; it is read-only here.
+		/// </summary>
+		[DispId(0)]
+		string FullName
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(0)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			get;
+		}
+
+		[DispId(1000)]
+		string Arguments
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1000)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1000)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			set;
+		}
+
+		[DispId(1001)]
+		string Description
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1001)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1001)]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			[param: In]
+			set;
+		}
+
+		/// <summary>
+		/// Setting TargetPath and the other properties changes only the object in memory.
+		/// </summary>
+		[DispId(1005)]
+		string TargetPath
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			[DispId(1005)]
+			get;
+			[DispId(1005)]
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			[param: In]
+			set;
+		}
+
+		[DispId(1007)]
+		string WorkingDirectory
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			[DispId(1007)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1007)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			set;
+		}
+
+		/// <summary>
+		/// Save writes the shortcut file; nothing set on it persists without this call.
+		/// </summary>
+		[DispId(2001)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void Save();
+	}
+}
