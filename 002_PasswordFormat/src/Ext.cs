@@ -19,6 +19,10 @@ namespace PasswordFormat
 
         public int Count { get { return Sites.Count; } }
 
+        public Group()
+        {
+            Sites = new List<Site>();
+        }
         public Group(string Name, bool IsComon = false)
         {
             this.IsComon = IsComon;
