@@ -7,11 +7,13 @@ namespace JPassword
         void ApplicationStartup(object sender, StartupEventArgs e)
         {
             MainWindow mw = new MainWindow();
-            // "--silent" as the first argument creates the main window without showing it.
-            if (e.Args.Length == 0 || e.Args[0] != "--silent")
+            // "--silent" as the first argument, as the startup shortcut gives it, loads the main
+            // window and its tray icon, then sends the window to the tray.
+            if (e.Args.Length > 0 && e.Args[0] == "--silent")
             {
-                mw.Show();
+                mw.Loaded += (s, a) => mw.WindowHide();
             }
+            mw.Show();
         }
     }
 }

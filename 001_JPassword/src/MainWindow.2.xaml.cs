@@ -55,28 +55,9 @@ namespace JPassword
         {
             await DialogManager.HideMetroDialogAsync(this, GetDialog("DialogEditSite"));
         }
-        private async void btnEditSiteDialogYesClick(object sender, RoutedEventArgs e)
+        private void btnEditSiteDialogYesClick(object sender, RoutedEventArgs e)
         {
-            await DialogManager.HideMetroDialogAsync(this, GetDialog("DialogEditSite"));
-
-            // The dialog is already hidden at this point. An empty name or address therefore ends
-            // the edit quietly, with nothing changed.
-            if (GetSiteTB("DialogEditSite").Text == "" || GetAddressTB("DialogEditSite").Text == "")
-                return;
-
-            EditFields.Clear();
-            AddEmptyEditField();
-
-            // DeleteSite is given the site before its name and address are overwritten. Keep this
-            // order if the steps are rearranged.
-            DeleteSite(CurrentSite);
-            CurrentSite.Name = GetSiteTB("DialogEditSite").Text;
-            CurrentSite.Fields[0].Values[0] = GetAddressTB("DialogEditSite").Text;
-            GetEditTabAdress(CurrentSite);
-
-            UpdateGroupsCB();
-            ApplyDefaultFields();
-            RestoreOpenSite();
+            CompleteAdd();
         }
         private void btnAddEditCancelClick(object sender, RoutedEventArgs e)
         {
@@ -207,69 +188,14 @@ namespace JPassword
         {
             await DialogManager.HideMetroDialogAsync(this, GetDialog("DialogAddSite"));
         }
-        private async void btnAddSiteDialogYesClick(object sender, RoutedEventArgs e)
+        private void btnAddSiteDialogYesClick(object sender, RoutedEventArgs e)
         {
-            EditField[] efs = new EditField[4];
-            foreach (EditField ef in lbAddEdit.Items)
-            {
-                if (ef.Key == "Site")
-                    efs[0] = ef;
-                else if (ef.Key == "Login")
-                    efs[1] = ef;
-                else if (ef.Key == "Password")
-                    efs[2] = ef;
-                else
-                    efs[3] = ef;
-            }
-            // Ordering by "x != null" is stable, so the filled slots move to the front in their
-            // old order. For example, [null, Login, Password, null] becomes [Login, Password,
-            // null, null], and efs[0] is then the first field that was found.
-            efs = efs.OrderByDescending(x => x != null).ToArray();
-
-            // The dialog's name and address are copied into the edit fields only when the leading
-            // field has no value. When it has one, the fields are left as they are.
-            if (efs[0].Value == null)
-            {
-                await DialogManager.HideMetroDialogAsync(this, GetDialog("DialogAddSite"));
-
-                foreach (EditField ef in EditFields)
-                {
-                    if (ef.Key == "Site")
-                    {
-                        ef.Value = GetSiteTB("DialogAddSite").Text; break;
-                    }
-                }
-                foreach (ListBoxItem lbi in lbAddEdit.Items)
-                {
-                    if ((lbi.Content as EditField).Placeholder == "lang_mainWindow_Address")
-                        (lbi.Content as EditField).Value = GetAddressTB("DialogAddSite").Text;
-                }
-                foreach (EditField ef in lbAddEdit.Items)
-                {
-                    if (ef.Key == "Site")
-                        ef.Value = GetAddressTB("DialogAddSite").Text;
-                }
-            }
-
-            EditFieldToSite();
-            CurrentSite.Name = GetSiteTB("DialogAddSite").Text;
-            // This assumes the site has at least one field with at least one value, and that slot
-            // 0 of field 0 holds the address.
-            CurrentSite.Fields[0].Values[0] = GetAddressTB("DialogAddSite").Text;
-            await DialogManager.HideMetroDialogAsync(this, GetDialog("DialogAddSite"));
-
-            Site s = new Site();
-            // The group receives the Site that AddSite returns, not the empty instance created on
-            // the line above.
-            s = s.AddSite(CurrentSite.Name, CurrentSite.Fields);
-            CurrentGroup.Sites.Add(s);
-
-            EditFields.Clear();
-            ApplyDefaultFields();
-            UpdateDisplayCurrentGroupSites();
-            // The add dialog is reused, so its boxes are cleared and the next add starts empty.
-            GetSiteTB("DialogAddSite").Text = "";
-            GetAddressTB("DialogAddSite").Text = "";
+            ActionDialogAddButton(sender, e);
+        }
+        private void UpdateDisplayCurrentGroupSites()
+        {
+            CurrentSites.Clear();
+            CurrentGroup.Sites.ForEach(CurrentSites.Add);
         }
         private void btnAddEditGenPassClick(object sender, RoutedEventArgs e)
         {

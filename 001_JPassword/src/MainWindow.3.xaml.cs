@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
@@ -12,7 +11,6 @@ using MahApps.Metro.Controls.Dialogs;
 using MahApps.Metro.Controls;
 using MahApps.Metro;
 using PasswordFormat;
-using JPassword.Cloud;
 
 namespace JPassword
 {

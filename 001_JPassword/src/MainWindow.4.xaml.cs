@@ -22,7 +22,7 @@ namespace JPassword
         {
             // The dialog is closed before validation, so error messages appear over the main
             // window.
-            await HideMetroDialogAsync(GetDialog("DialogEditSite"));
+            await this.HideMetroDialogAsync(GetDialog("DialogEditSite"));
 
             Site EditedSite = new Site();
             EditedSite.CustomFields = new Dictionary<string, string>();

@@ -139,11 +139,11 @@ namespace JPassword
             EditFields.Clear();
             // Built-in rows are marked read-only and custom rows are not. Unlike OpenedSite, every
             // built-in field is listed even when blank.
-            EditFields.Add(new FieldEdit { Key = TryFindResource("lang_siteName").ToString(), Value = CurrentSite.Name, IsReadOnly = true });
-            EditFields.Add(new FieldEdit { Key = TryFindResource("lang_siteAddress").ToString(), Value = CurrentSite.Address, IsReadOnly = true });
-            EditFields.Add(new FieldEdit { Key = TryFindResource("lang_siteLogin").ToString(), Value = CurrentSite.Login, IsReadOnly = true });
-            EditFields.Add(new FieldEdit { Key = TryFindResource("lang_sitePassword").ToString(), Value = CurrentSite.Password, IsReadOnly = true });
-            EditFields.Add(new FieldEdit { Key = TryFindResource("lang_siteMail").ToString(), Value = CurrentSite.Mail, IsReadOnly = true });
+            EditFields.Add(new FieldEdit { Key = "Name", Value = CurrentSite.Name, IsReadOnly = true });
+            EditFields.Add(new FieldEdit { Key = "Address", Value = CurrentSite.Address, IsReadOnly = true });
+            EditFields.Add(new FieldEdit { Key = "Login", Value = CurrentSite.Login, IsReadOnly = true });
+            EditFields.Add(new FieldEdit { Key = "Password", Value = CurrentSite.Password, IsReadOnly = true });
+            EditFields.Add(new FieldEdit { Key = "Mail", Value = CurrentSite.Mail, IsReadOnly = true });
             if (CurrentSite.CustomFields != null)
             {
                 foreach (var field in CurrentSite.CustomFields)
@@ -591,9 +591,6 @@ namespace JPassword
                 if (await DialogManager.ShowMessageAsync(this, TryFindResource("lang_danger").ToString(), TryFindResource("lang_danClearGroup").ToString(), MessageDialogStyle.AffirmativeAndNegative, dangerDialogSettings) == MessageDialogResult.Affirmative)
                 {
                     CurrentGroup.Sites.Clear();
-                    // Count is kept separately from Sites.Count and must be reset along with the
-                    // list.
-                    CurrentGroup.Count = 0;
                     Sites.Save(PathSite);
 
                     UpdateDisplayGroups();
@@ -692,7 +689,7 @@ namespace JPassword
             }
             else
             {
-                Sites.CustomGroups.Add(new Group { Name = text, Sites = new List<Site>(), IsComon = false, Count = 0 });
+                Sites.CustomGroups.Add(new Group { Name = text, Sites = new List<Site>(), IsComon = false });
             }
             Sites.Save(PathSite);
 
