@@ -569,8 +569,7 @@ namespace JPassword
 
                 siteList.Header = $"{CurrentGroup.Name}, {CurrentGroup.Count}";
                 // When the box held text, clearing it raises TextChanged. That refills the list
-                // and rewrites the header from CurrentSites.Count instead of the stored
-                // CurrentGroup.Count.
+                // and rewrites the header from CurrentSites.Count.
                 tbSearchSite.Text = "";
                 lbSites.Items.Refresh();
 
