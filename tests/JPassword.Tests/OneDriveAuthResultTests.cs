@@ -7,7 +7,7 @@ namespace JPassword.Tests
     public class OneDriveAuthResultTests
     {
         [Fact]
-        public void ReadsTheCodeOfTheRedirect()
+        public void ReadsTheCodeAndSkipsUnknownKeys()
         {
             var result = new OneDriveAuthResult(new Uri("https://login.live.com/oauth20_desktop.srf?code=M123&lc=1033"));
 
