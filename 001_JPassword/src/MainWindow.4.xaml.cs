@@ -36,7 +36,8 @@ namespace JPassword
                         await this.ShowMessageAsync(this.TryFindResource("lang_addsiteErrorTitle").ToString(), this.TryFindResource("lang_addsiteErrorEmpty").ToString());
                         return;
                     }
-                    else if (CurrentGroup.Name != NewGroup.Name && !NewGroup.IsFree((string)item.Value))
+                    // In its own group the site may keep its own name; any other taken name is refused.
+                    else if ((CurrentGroup.Name != NewGroup.Name || CurrentSite.Name != (string)item.Value) && !NewGroup.IsFree((string)item.Value))
                     {
                         await this.ShowMessageAsync(this.TryFindResource("lang_addsiteErrorTitle").ToString(), this.TryFindResource("lang_addsiteErrorTaken").ToString());
                         return;
@@ -74,8 +75,9 @@ namespace JPassword
                     if (EditedSite.CustomFields.ContainsKey(key))
                     {
                         // A custom key that repeats (including after the underscore suffix) aborts
-                        // the whole save silently, leaving the stored entry unchanged and the
-                        // dialog already hidden.
+                        // the whole save with a message, leaving the stored entry unchanged and the
+                        // edits in the tab.
+                        await this.ShowMessageAsync(this.TryFindResource("lang_addsiteErrorTitle").ToString(), this.TryFindResource("lang_addsiteErrorField").ToString());
                         return;
                     }
                     EditedSite.CustomFields.Add(key, (string)item.Value);

@@ -86,9 +86,15 @@ namespace JPassword
                         res += "_";
                     }
                     // A duplicate key, including one that clashes after the rename, ends the
-                    // handler with no message and nothing saved.
+                    // handler with a message and nothing saved.
                     if (TestSite.CustomFields.ContainsKey(res))
+                    {
+                        await DialogManager.ShowMessageAsync(this,
+                            this.TryFindResource("lang_addsiteErrorTitle").ToString(),
+                            this.TryFindResource("lang_addsiteErrorField").ToString()
+                        );
                         return;
+                    }
                     TestSite.CustomFields.Add(res, am.Value);
                 }
             }

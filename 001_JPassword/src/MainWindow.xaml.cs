@@ -118,10 +118,9 @@ namespace JPassword
             {
                 foreach (var field in CurrentSite.CustomFields)
                 {
-                    // Dictionary.Add throws ArgumentException when a custom field key repeats or
-                    // equals one of the localized labels added above, so custom keys must stay
-                    // distinct from those labels and from each other.
-                    OpenedSite.Add(field.Key, field.Value);
+                    // A custom key that equals one of the localized labels added above gets "_"
+                    // appended, as the save does for the built-in keys.
+                    OpenedSite[OpenedSite.ContainsKey(field.Key) ? field.Key + "_" : field.Key] = field.Value;
                 }
             }
 

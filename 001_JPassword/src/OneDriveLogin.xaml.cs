@@ -41,12 +41,12 @@ namespace JPassword
         }
 
         /// <summary>
-        /// Closing here without having reached the end URI counts as a failed sign-in. This also
-        /// runs after the Close above, but Source then holds the end URI.
+        /// Closing here without having reached the end URI, or before any page loaded, counts as a
+        /// failed sign-in. This also runs after the Close above, but Source then holds the end URI.
         /// </summary>
         private void windowClosing(object sender, CancelEventArgs e)
         {
-            if (!browser.Source.ToString().Contains(end))
+            if (browser.Source == null || !browser.Source.ToString().Contains(end))
             {
                 drive.IsErrorLogin();
             }

@@ -45,14 +45,14 @@ namespace JPassword
             {
                 OpenedSite.Add(TryFindResource("lang_siteMail").ToString(), site.Mail);
             }
-            // Group is always added. Keys must be unique: a custom field whose key equals a
-            // localized label makes Add throw.
+            // Group is always added. A custom field whose key equals a localized label gets "_"
+            // appended, as the save does for the built-in keys.
             OpenedSite.Add(TryFindResource("lang_siteGroup").ToString(), group.Name);
             if (site.CustomFields != null)
             {
                 foreach (KeyValuePair<string, string> pair in site.CustomFields)
                 {
-                    OpenedSite.Add(pair.Key, pair.Value);
+                    OpenedSite[OpenedSite.ContainsKey(pair.Key) ? pair.Key + "_" : pair.Key] = pair.Value;
                 }
             }
             lbOpenedSite.ItemsSource = OpenedSite;

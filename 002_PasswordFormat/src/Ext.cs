@@ -5,6 +5,7 @@ using System.IO;
 
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
 
 namespace PasswordFormat
 {
@@ -127,7 +128,7 @@ namespace PasswordFormat
 
                 // If the file holds an object of another type, the cast yields null and null is
                 // returned.
-                site = formatter.Deserialize(reader) as SiteFormat;
+                site = formatter.Deserialize(Decrypt(reader)) as SiteFormat;
 
             }
             return site;
@@ -135,7 +136,7 @@ namespace PasswordFormat
         public void Save(string path)
         {
 
-            // If the old file cannot be deleted, nothing is written and no error reaches the
+            // If the old file cannot be deleted, nothing is written and the error reaches the
             // caller.
             try
             {
@@ -146,14 +147,36 @@ namespace PasswordFormat
             }
             catch
             {
-                return;
+                throw;
             }
 
             using (FileStream stoker = new FileStream(path, FileMode.Create, FileAccess.Write))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
-                formatter.Serialize(stoker, this);
+                MemoryStream plain = new MemoryStream();
+                formatter.Serialize(plain, this);
+                // The file holds the data encrypted for the current Windows user (DPAPI).
+                byte[] data = ProtectedData.Protect(plain.ToArray(), null, DataProtectionScope.CurrentUser);
+                stoker.Write(data, 0, data.Length);
 
+            }
+        }
+
+        /// <summary>
+        /// Decrypts the file's bytes; a file saved before encryption is read as it is.
+        /// </summary>
+        private static Stream Decrypt(Stream file)
+        {
+            MemoryStream bytes = new MemoryStream();
+            file.CopyTo(bytes);
+            try
+            {
+                return new MemoryStream(ProtectedData.Unprotect(bytes.ToArray(), null, DataProtectionScope.CurrentUser));
+            }
+            catch (CryptographicException)
+            {
+                bytes.Position = 0;
+                return bytes;
             }
         }
 

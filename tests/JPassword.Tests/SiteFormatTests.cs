@@ -21,7 +21,7 @@ namespace JPassword.Tests
         static SiteFormat Sample()
         {
             SiteFormat sites = new SiteFormat();
-            sites.Default.Add(new Site { Name = "mail", Address = "https://mail.example", Login = "me", Password = "p1", Mail = "me@mail.example" });
+            sites.Default.Add(new Site { Name = "mail", Address = "https://mail.example", Login = "me", Password = "mail-secret", Mail = "me@mail.example" });
             Group work = new Group("Work");
             work.Add(new Site { Name = "vpn", Password = "p2", CustomFields = new Dictionary<string, string> { { "PIN", "1234" } } });
             sites.CustomGroups.Add(work);
@@ -33,7 +33,7 @@ namespace JPassword.Tests
             Site mail = sites.Default.GetByName("mail");
             Assert.Equal("https://mail.example", mail.Address);
             Assert.Equal("me", mail.Login);
-            Assert.Equal("p1", mail.Password);
+            Assert.Equal("mail-secret", mail.Password);
             Assert.Equal("me@mail.example", mail.Mail);
             Group work = Assert.Single(sites.CustomGroups);
             Assert.Equal("Work", work.Name);
@@ -46,6 +46,18 @@ namespace JPassword.Tests
         public void SaveThenOpenKeepsGroupsSitesAndCustomFields()
         {
             Sample().Save(path);
+
+            Assert.DoesNotContain("mail-secret", File.ReadAllText(path));
+            AssertSample(SiteFormat.Open(path));
+        }
+
+        [Fact]
+        public void OpenReadsAFileSavedBeforeEncryption()
+        {
+            using (FileStream stream = new FileStream(path, FileMode.Create))
+            {
+                new BinaryFormatter().Serialize(stream, Sample());
+            }
 
             AssertSample(SiteFormat.Open(path));
         }

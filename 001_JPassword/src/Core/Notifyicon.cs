@@ -122,14 +122,13 @@ namespace JPassword.Core
 
 
         /// <summary>
-        /// The same steps as BuildMenuVoid, run on a thread-pool thread, so the menu is filled off
-        /// the UI thread.
+        /// The same steps as BuildMenuVoid, queued on the window's UI thread, which owns the menu.
         /// </summary>
         public async Task BuildMenu()
         {
 
 
-            await Task.Run(() =>
+            await window.Dispatcher.InvokeAsync(() =>
             {
                 Menu.Items.Clear();
 

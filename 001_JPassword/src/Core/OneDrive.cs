@@ -1,4 +1,5 @@
 using JPassword.Properties;
+using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Live;
 using System;
 using System.Collections.Generic;
@@ -97,10 +98,17 @@ namespace JPassword.Core
                         string PathToSites = window.BeforeSync();
                         // The stream is disposed before the delete below runs, because a file
                         // still open here would block File.Delete. Overwrite replaces a same-named
-                        // file in the cloud folder.
-                        using (FileStream stream = System.IO.File.Open(PathToSites, FileMode.Open))
-                            await Upload(RootFolderId, System.IO.Path.GetFileName(PathToSites), stream);
-                        if (System.IO.File.Exists(PathToSites)) System.IO.File.Delete(PathToSites);
+                        // file in the cloud folder. The local export is deleted even when the
+                        // upload fails.
+                        try
+                        {
+                            using (FileStream stream = System.IO.File.Open(PathToSites, FileMode.Open))
+                                await Upload(RootFolderId, System.IO.Path.GetFileName(PathToSites), stream);
+                        }
+                        finally
+                        {
+                            if (System.IO.File.Exists(PathToSites)) System.IO.File.Delete(PathToSites);
+                        }
                         PathToSites = null;
                         return;
                     }
@@ -130,7 +138,8 @@ namespace JPassword.Core
                 }
                 catch (Exception ex)
                 {
-
+                    // A failed upload or download is shown, not taken for a finished sync.
+                    await window.ShowMessageAsync(window.TryFindResource("lang_exception").ToString(), ex.Message);
                 }
                 finally
                 {
@@ -161,7 +170,7 @@ namespace JPassword.Core
                 LiveConnectClient root = new LiveConnectClient(session);
                 var result = await root.UploadAsync(folderId, fileName, stream, OverwriteOption.Overwrite);
             }
-            catch (Exception ex) { }
+            catch (Exception) { throw; }
         }
 
         private async Task Download(string id, string location)
@@ -172,9 +181,9 @@ namespace JPassword.Core
                 LiveOperationResult liveoperation = await client.GetAsync(id);
                 dynamic response = liveoperation.Result;
                 string source = response.source;
-                WebClient web = new WebClient();
-                await web.DownloadFileTaskAsync(source, location);
-            }catch(Exception) { }
+                using (WebClient web = new WebClient())
+                    await web.DownloadFileTaskAsync(source, location);
+            }catch(Exception) { throw; }
         }
 
         private async Task<LiveOperationResult> GetFiles(string id)
@@ -222,6 +231,14 @@ namespace JPassword.Core
                     this.session = session;
                     await Connect();
                 }
+                else
+                {
+                    // The stored token no longer signs in: it is dropped, so ReLogin offers the
+                    // browser sign-in.
+                    Logout();
+                    IsConnecting = false;
+                    IsErrorLogin();
+                }
             }
             catch
             {
@@ -258,7 +275,7 @@ namespace JPassword.Core
                 await JPFolderCreate();
 
             }
-            catch { }
+            catch { throw; }
         }
 
         private async Task JPFolderCreate()
@@ -283,7 +300,7 @@ namespace JPassword.Core
                 LastUpdate = dt;
 
             }
-            catch { }
+            catch { throw; }
 
 
         }

@@ -7,8 +7,8 @@ namespace IWshRuntimeLibrary
 {
     
 	/// <summary>
-	/// COM interop view of a shell shortcut object; the Guid and DispIds must match the COM
-	/// interface, or calls bind to the wrong members.
+	/// COM interop view of a shell shortcut object; the Guid, DispIds and the order of every
+	/// member must match the COM interface, or calls bind to the wrong members.
 	/// </summary>
 	[ComImport]
 	[DefaultMember("FullName")]
@@ -56,6 +56,44 @@ namespace IWshRuntimeLibrary
 			set;
 		}
 
+		[DispId(1002)]
+		string Hotkey
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1002)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1002)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			set;
+		}
+
+		[DispId(1003)]
+		string IconLocation
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1003)]
+			[return: MarshalAs(UnmanagedType.BStr)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1003)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			set;
+		}
+
+		[DispId(1004)]
+		string RelativePath
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1004)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.BStr)]
+			set;
+		}
+
 		/// <summary>
 		/// Setting TargetPath and the other properties changes only the object in memory.
 		/// </summary>
@@ -73,6 +111,18 @@ namespace IWshRuntimeLibrary
 			set;
 		}
 
+		[DispId(1006)]
+		int WindowStyle
+		{
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1006)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall)]
+			[DispId(1006)]
+			[param: In]
+			set;
+		}
+
 		[DispId(1007)]
 		string WorkingDirectory
 		{
@@ -86,6 +136,10 @@ namespace IWshRuntimeLibrary
 			[param: MarshalAs(UnmanagedType.BStr)]
 			set;
 		}
+
+		[DispId(2000)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void Load([In] [MarshalAs(UnmanagedType.BStr)] string PathLink);
 
 		/// <summary>
 		/// Save writes the shortcut file; nothing set on it persists without this call.
