@@ -6,7 +6,7 @@ using System.Windows;
 namespace JPassword.Core
 {
     /// <summary>
-    /// The program's languages: one dictionary of "lang_" strings per culture, in src/Languages,
+    /// The program's languages: one dictionary of "lang_" strings per culture, in Languages,
     /// merged into the application's resources, so TryFindResource and DynamicResource captions
     /// follow a switch.
     /// </summary>
@@ -40,7 +40,7 @@ namespace JPassword.Core
 
         void Apply(CultureInfo culture)
         {
-            ResourceDictionary next = new ResourceDictionary { Source = new Uri($"/JPassword;component/src/Languages/lang.{culture.Name}.xaml", UriKind.Relative) };
+            ResourceDictionary next = new ResourceDictionary { Source = new Uri($"/JPassword;component/Languages/lang.{culture.Name}.xaml", UriKind.Relative) };
             var merged = Application.Current.Resources.MergedDictionaries;
             if (dictionary != null)
                 merged.Remove(dictionary);

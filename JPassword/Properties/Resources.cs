@@ -6,7 +6,7 @@ namespace JPassword.Properties
     internal static class Resources
     {
         /// <summary>
-        /// The tray icon, src/Properties/notify.ico: a blank placeholder until the program has its
+        /// The tray icon, Properties/notify.ico: a blank placeholder until the program has its
         /// own artwork.
         /// </summary>
         internal static Icon notify
