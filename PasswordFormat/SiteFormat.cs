@@ -113,11 +113,11 @@ namespace PasswordFormat
 
         public static SiteFormat Open(string path)
         {
-            SiteFormat site = new SiteFormat();
+            SiteFormat sites = new SiteFormat();
             // A missing file gives a fresh collection with only the two built-in groups.
             if (!File.Exists(path))
             {
-                return site;
+                return sites;
             }
 
             using (FileStream reader = new FileStream(path, FileMode.Open, FileAccess.Read))
@@ -128,10 +128,10 @@ namespace PasswordFormat
 
                 // If the file holds an object of another type, the cast yields null and null is
                 // returned.
-                site = formatter.Deserialize(Decrypt(reader)) as SiteFormat;
+                sites = formatter.Deserialize(Decrypt(reader)) as SiteFormat;
 
             }
-            return site;
+            return sites;
         }
         public void Save(string path)
         {
@@ -150,14 +150,14 @@ namespace PasswordFormat
                 throw;
             }
 
-            using (FileStream stoker = new FileStream(path, FileMode.Create, FileAccess.Write))
+            using (FileStream writer = new FileStream(path, FileMode.Create, FileAccess.Write))
             {
                 BinaryFormatter formatter = new BinaryFormatter();
                 MemoryStream plain = new MemoryStream();
                 formatter.Serialize(plain, this);
                 // The file holds the data encrypted for the current Windows user (DPAPI).
                 byte[] data = ProtectedData.Protect(plain.ToArray(), null, DataProtectionScope.CurrentUser);
-                stoker.Write(data, 0, data.Length);
+                writer.Write(data, 0, data.Length);
 
             }
         }
