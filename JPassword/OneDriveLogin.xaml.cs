@@ -48,7 +48,7 @@ namespace JPassword
         {
             if (browser.Source == null || !browser.Source.ToString().Contains(end))
             {
-                drive.IsErrorLogin();
+                drive.OnErrorLogin();
             }
         }
     }

@@ -157,7 +157,7 @@ namespace JPassword.Core
 
         #region Api 2.0
 
-        public void IsErrorLogin()
+        public void OnErrorLogin()
         {
             if (ErrorLogin != null)
                 ErrorLogin();
@@ -167,8 +167,8 @@ namespace JPassword.Core
         {
             try
             {
-                LiveConnectClient root = new LiveConnectClient(session);
-                var result = await root.UploadAsync(folderId, fileName, stream, OverwriteOption.Overwrite);
+                LiveConnectClient client = new LiveConnectClient(session);
+                await client.UploadAsync(folderId, fileName, stream, OverwriteOption.Overwrite);
             }
             catch (Exception) { throw; }
         }
@@ -188,8 +188,8 @@ namespace JPassword.Core
 
         private async Task<LiveOperationResult> GetFiles(string id)
         {
-            LiveConnectClient root = new LiveConnectClient(session);
-            return await root.GetAsync(id + "/files");
+            LiveConnectClient client = new LiveConnectClient(session);
+            return await client.GetAsync(id + "/files");
         }
 
         private bool GetToken()
@@ -220,15 +220,11 @@ namespace JPassword.Core
 
 
                 IsConnecting = true;
-                // This local hides the field, so the field is set explicitly below; Connect builds
-                // its clients from the field.
-                LiveConnectSession session;
 
                 LiveLoginResult loginResult = await new LiveAuthClient(ClientID, this).InitializeAsync();
                 if (loginResult.Status == LiveConnectSessionStatus.Connected)
                 {
                     session = loginResult.Session;
-                    this.session = session;
                     await Connect();
                 }
                 else
@@ -237,7 +233,7 @@ namespace JPassword.Core
                     // browser sign-in.
                     Logout();
                     IsConnecting = false;
-                    IsErrorLogin();
+                    OnErrorLogin();
                 }
             }
             catch
@@ -256,17 +252,17 @@ namespace JPassword.Core
 
                 dynamic data = result.Result;
 
-                foreach (dynamic conf in data.data)
+                foreach (dynamic folder in data.data)
                 {
-                    if (conf.name == "JPassword")
+                    if (folder.name == "JPassword")
                     {
-                        RootFolderId = conf.id;
+                        RootFolderId = folder.id;
                         // Bytes are converted to kilobytes to match the lang_cloudKB label, e.g.
                         // 5120 → 5.
-                        RootFolderSize = (conf.size / 1024);
+                        RootFolderSize = (folder.size / 1024);
                         DateTime dt;
                         // When parsing fails, dt is DateTime.MinValue.
-                        DateTime.TryParse(conf.updated_time, out dt);
+                        DateTime.TryParse(folder.updated_time, out dt);
                         LastUpdate = dt;
                         return;
                     }
@@ -283,14 +279,14 @@ namespace JPassword.Core
             try
             {
                 LiveConnectClient client = new LiveConnectClient(session);
-                Dictionary<string, object> conf = new Dictionary<string, object>
+                Dictionary<string, object> folder = new Dictionary<string, object>
                  {
                     { "name", "JPassword"},
                     { "description", "Telsanex Password's system folder"}
                 };
                 // The name must stay equal to the one JPFolderExist looks for, or each sign-in
                 // would create another folder.
-                LiveOperationResult operationResult = await client.PostAsync("me/skydrive", conf);
+                LiveOperationResult operationResult = await client.PostAsync("me/skydrive", folder);
 
                 dynamic result = operationResult.Result;
                 RootFolderId = result.id;
@@ -306,22 +302,22 @@ namespace JPassword.Core
         }
 
         /// <summary>
-        /// Восстановление данных профайла
+        /// Restores the profile's data
         /// </summary>
         private async Task Connect()
         {
-            LiveConnectClient ConnectClient = new LiveConnectClient(session);
-            LiveOperationResult meResult = await ConnectClient.GetAsync("me");
+            LiveConnectClient client = new LiveConnectClient(session);
+            LiveOperationResult meResult = await client.GetAsync("me");
 
-            dynamic mere = meResult.Result;
-            User.Name = mere.name;
+            dynamic me = meResult.Result;
+            User.Name = me.name;
 
-            LiveOperationResult pictureResult = await ConnectClient.GetAsync("me/picture");
+            LiveOperationResult pictureResult = await client.GetAsync("me/picture");
 
-            dynamic operationR = pictureResult.Result;
+            dynamic picture = pictureResult.Result;
 
             // The resulting location must be an absolute URI, or the Uri constructor below throws.
-            string location = operationR.location.Replace(":UserTileStatic", "");
+            string location = picture.location.Replace(":UserTileStatic", "");
 
             User.Ava = new System.Windows.Media.Imaging.BitmapImage(new Uri(location, UriKind.Absolute));
 
@@ -359,8 +355,8 @@ namespace JPassword.Core
         {
             try
             {
-                LiveConnectClient root = new LiveConnectClient(session);
-                LiveOperationResult operationResult = await root.GetAsync(RootFolderId);
+                LiveConnectClient client = new LiveConnectClient(session);
+                LiveOperationResult operationResult = await client.GetAsync(RootFolderId);
                 dynamic result = operationResult.Result;
                 RootFolderId = result.id;
                 RootFolderSize = (result.size / 1024);
