@@ -19,7 +19,7 @@ using System.Windows.Threading;
 namespace JPassword
 {
     /// <summary>
-    /// Logique d'interaction pour MainWindow.xaml
+    /// Interaction logic for MainWindow.xaml
     /// </summary>
     public partial class MainWindow : MetroWindow
     {
@@ -30,16 +30,16 @@ namespace JPassword
         private async void ActionDialogAddButton(object sender, RoutedEventArgs e)
         {
             await DialogManager.HideMetroDialogAsync(this, this.GetDialog("DialogAddSite"));
-            Site TestSite = new Site();
-            TestSite.CustomFields = new Dictionary<string, string>();
+            Site NewSite = new Site();
+            NewSite.CustomFields = new Dictionary<string, string>();
             Group grp = (Group)GetGroupCB("DialogAddSite").SelectedItem;
-            foreach (dynamic am in lbAddEdit.Items)
+            foreach (dynamic item in lbAddEdit.Items)
             {
                 // Only a read-only row keyed "Name" sets the name. An editable row with that key
                 // falls through to the custom-field branch.
-                if ((string)am.Key == "Name" && (bool)am.IsReadOnly)
+                if ((string)item.Key == "Name" && (bool)item.IsReadOnly)
                 {
-                    if (string.IsNullOrWhiteSpace(am.Value))
+                    if (string.IsNullOrWhiteSpace(item.Value))
                     {
                         await DialogManager.ShowMessageAsync(this,
                             this.TryFindResource("lang_addsiteErrorTitle").ToString(),
@@ -47,9 +47,9 @@ namespace JPassword
                         );
                         return;
                     }
-                    else if (grp.IsFree(am.Value))
+                    else if (grp.IsFree(item.Value))
                     {
-                        TestSite.Name = am.Value;
+                        NewSite.Name = item.Value;
                     }
                     else
                     {
@@ -60,34 +60,34 @@ namespace JPassword
                         return;
                     }
                 }
-                else if ((string)am.Key == "Address")
+                else if ((string)item.Key == "Address")
                 {
-                    TestSite.Address = am.Value;
+                    NewSite.Address = item.Value;
                 }
-                else if ((string)am.Key == "Login")
+                else if ((string)item.Key == "Login")
                 {
-                    TestSite.Login = am.Value;
+                    NewSite.Login = item.Value;
                 }
-                else if ((string)am.Key == "Password")
+                else if ((string)item.Key == "Password")
                 {
-                    TestSite.Password = am.Value;
+                    NewSite.Password = item.Value;
                 }
-                else if ((string)am.Key == "Mail")
+                else if ((string)item.Key == "Mail")
                 {
-                    TestSite.Mail = am.Value;
+                    NewSite.Mail = item.Value;
                 }
-                else if (!string.IsNullOrWhiteSpace(am.Key) && !string.IsNullOrWhiteSpace(am.Value))
+                else if (!string.IsNullOrWhiteSpace(item.Key) && !string.IsNullOrWhiteSpace(item.Value))
                 {
-                    string res = am.Key;
+                    string key = item.Key;
                     // A key listed in the ServiceName setting gets one "_" appended, e.g. "Name"
                     // becomes "Name_".
-                    if (JPassword.Properties.Settings.Default.ServiceName.Contains(res))
+                    if (JPassword.Properties.Settings.Default.ServiceName.Contains(key))
                     {
-                        res += "_";
+                        key += "_";
                     }
                     // A duplicate key, including one that clashes after the rename, ends the
                     // handler with a message and nothing saved.
-                    if (TestSite.CustomFields.ContainsKey(res))
+                    if (NewSite.CustomFields.ContainsKey(key))
                     {
                         await DialogManager.ShowMessageAsync(this,
                             this.TryFindResource("lang_addsiteErrorTitle").ToString(),
@@ -95,13 +95,13 @@ namespace JPassword
                         );
                         return;
                     }
-                    TestSite.CustomFields.Add(res, am.Value);
+                    NewSite.CustomFields.Add(key, item.Value);
                 }
             }
             // The whole site list is written to disk before the views are refreshed.
-            grp.Add(TestSite);
+            grp.Add(NewSite);
             Sites.Save(PathSite);
-            CurrentSite = TestSite;
+            CurrentSite = NewSite;
             UpdateDisplayGroups();
             CurrentGroup = grp;
             tbiGroups.IsSelected = true;

@@ -14,11 +14,11 @@ using Newtonsoft.Json;
 namespace JPassword
 {
     /// <summary>
-    /// Logique d'interaction pour MainWindow.xaml
+    /// Interaction logic for MainWindow.xaml
     /// </summary>
     public partial class MainWindow : MetroWindow
     {
-        private async void CompleteAdd()
+        private async void CompleteEdit()
         {
             // The dialog is closed before validation, so error messages appear over the main
             // window.

@@ -57,7 +57,7 @@ namespace JPassword
         }
         private void btnEditSiteDialogYesClick(object sender, RoutedEventArgs e)
         {
-            CompleteAdd();
+            CompleteEdit();
         }
         private void btnAddEditCancelClick(object sender, RoutedEventArgs e)
         {
@@ -76,9 +76,9 @@ namespace JPassword
             siteOpen.IsOpen = false;
             EditSite();
         }
-        private void btnImportSiteClick(object sender, RoutedEventArgs e)
+        private void btnExportSiteClick(object sender, RoutedEventArgs e)
         {
-            Import.ImportSiteToText(CurrentSite);
+            Export.SiteToText(CurrentSite);
         }
         private void DriveLogined()
         {
@@ -221,10 +221,10 @@ namespace JPassword
             Process.Start("https://product-homepage.example");
         }
 
-        private void LangLanguageChanged(int obj)
+        private void LangLanguageChanged(int code)
         {
             // Only a code of 0 is handled. Any other value changes nothing.
-            if(obj == 0)
+            if(code == 0)
             {
                 Properties.Settings.Default.Language = Lang.Current;
                 Notify.Localization();

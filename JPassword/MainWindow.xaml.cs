@@ -269,7 +269,7 @@ namespace JPassword
             Sites.CustomGroups.ForEach(CurrentGroups.Add);
             CurrentGroups.Add(Sites.Default);
         }
-        void CreateInk(bool run)
+        void CreateStartupShortcut(bool run)
         {
             string name = "Jesus Password 6";
             string shortcutPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup) + "\\" + name + ".lnk";
@@ -421,7 +421,7 @@ namespace JPassword
             bDrive();
             bDialogSet();
 
-            CreateInk(Settings.Default.OptionsStartup);
+            CreateStartupShortcut(Settings.Default.OptionsStartup);
         }
         private void windowSizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -520,11 +520,11 @@ namespace JPassword
         }
         private void toggleStartupChecked(object sender, RoutedEventArgs e)
         {
-            CreateInk(true);
+            CreateStartupShortcut(true);
         }
         private void toggleStartupUnchecked(object sender, RoutedEventArgs e)
         {
-            CreateInk(false);
+            CreateStartupShortcut(false);
         }
         private void cbLanguageListSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -736,10 +736,10 @@ namespace JPassword
         {
             if (lbOpenedSite.SelectedIndex != -1)
             {
-                var obj = lbOpenedSite.SelectedItem;
+                var row = lbOpenedSite.SelectedItem;
                 // Rows bound from OpenedSite are KeyValuePair<string, string>, so reflection reads
                 // their Value. Selecting a row copies its value to the clipboard straight away.
-                System.Windows.Clipboard.SetText(obj.GetType().GetProperty("Value").GetValue(obj, null) as string);
+                System.Windows.Clipboard.SetText(row.GetType().GetProperty("Value").GetValue(row, null) as string);
             }
         }
         private void lbSitesSelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -63,8 +63,8 @@ namespace JPassword
             {
                 // Items are dictionary entries, so Value is read dynamically from the selected
                 // pair.
-                dynamic test = lbOpenedSite.SelectedItem;
-                Clipboard.SetText(test.Value);
+                dynamic row = lbOpenedSite.SelectedItem;
+                Clipboard.SetText(row.Value);
             }
         }
         private void btnEditClick(object sender, RoutedEventArgs e)

@@ -6,13 +6,13 @@ using System.Windows;
 
 namespace JPassword.Core
 {
-    public static class Import
+    public static class Export
     {
         /// <summary>
         /// Writes the site's filled fields, one "label: value" line each, custom fields last, to a
         /// text file that the user picks; nothing is written when the user cancels.
         /// </summary>
-        public static void ImportSiteToText(Site site)
+        public static void SiteToText(Site site)
         {
             SaveFileDialog dialog = new SaveFileDialog { DefaultExt = ".txt", Filter = "Text (*.txt)|*.txt" };
             if (dialog.ShowDialog() != true)
