@@ -122,57 +122,11 @@ namespace JPassword.Core
 
 
         /// <summary>
-        /// The same steps as BuildMenuVoid, queued on the window's UI thread, which owns the menu.
+        /// BuildMenuVoid, queued on the window's UI thread, which owns the menu.
         /// </summary>
         public async Task BuildMenu()
         {
-
-
-            await window.Dispatcher.InvokeAsync(() =>
-            {
-                Menu.Items.Clear();
-
-
-                if (window.Sites.Favorite.Count > 0)
-                {
-
-                    // Favourites shown are capped at OptionsFavoriteLimit; with a limit of 10 and
-                    // 3 favourites, three items are added and seven loop passes do nothing.
-                    for (int n = 0; n < Properties.Settings.Default.OptionsFavoriteLimit; n++)
-                    {
-
-                        if (n < window.Sites.Favorite.Count)
-                        {
-                            ToolStripMenuItem mItem = new ToolStripMenuItem(window.Sites.Favorite.Sites[n].Name);
-                            mItem.Click += MenuSiteClick;
-                            Menu.Items.Add(mItem);
-                        }
-
-                    }
-
-                    // Always true here, since the outer check already requires at least one
-                    // favourite.
-                    if (window.Sites.Favorite.Count > 0)
-                    {
-                        Menu.Items.Add(new ToolStripSeparator());
-                    }
-                }
-
-
-                Menu.Items.Add(menuOpen);
-                Menu.Items.Add(menuAdd);
-                Menu.Items.Add(menuGroup);
-                Menu.Items.Add(menuOneDrive);
-                Menu.Items.Add(menuOptions);
-                Menu.Items.Add(new ToolStripSeparator());
-                Menu.Items.Add(menuExit);
-
-            });
-
-
-
-
-
+            await window.Dispatcher.InvokeAsync(BuildMenuVoid);
         }
 
         /// <summary>
@@ -188,6 +142,8 @@ namespace JPassword.Core
             if (window.Sites.Favorite.Count > 0)
             {
 
+                // Favourites shown are capped at OptionsFavoriteLimit; with a limit of 10 and
+                // 3 favourites, three items are added and seven loop passes do nothing.
                 for (int n = 0; n < Properties.Settings.Default.OptionsFavoriteLimit; n++)
                 {
 
@@ -200,6 +156,8 @@ namespace JPassword.Core
 
                 }
 
+                // Always true here, since the outer check already requires at least one
+                // favourite.
                 if (window.Sites.Favorite.Count > 0)
                 {
                     Menu.Items.Add(new ToolStripSeparator());
